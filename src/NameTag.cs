@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using Mirror;
 using TMPro;
 using System.Collections.Generic;

@@ -59,14 +59,11 @@ public class WorldSettingManager : MonoBehaviour
         ObtenerTextoDeInputField(seed,"seed");
     }
 
-    /// <summary>
-    /// The path goes into MapMatrix, but loading looks up the file through MapName, so the saved
-    /// world's name must already be in MapName.
-    /// </summary>
     public void ObtenerMundoGuardado(string filePath)           //No cambiar el nombre, esta usado en el Onclick del button (Unity)
     {
         isLoaded = true;
         PlayerPrefs.SetString("MapMatrix", filePath);
+        PlayerPrefs.SetString("MapName", System.IO.Path.GetFileNameWithoutExtension(filePath));
         PlayerPrefs.SetString("Loading", "true");
         PlayerPrefs.Save();
     }
