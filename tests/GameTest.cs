@@ -23,6 +23,11 @@ public abstract class GameTest : IDisposable
         foreach (string command in commands) Program.Command(command);
     }
 
+    protected static void Host() => Run("call NetworkManager SteamLobby.HostLobby", "frames 2");
+
+    // From the lobby straight to the world, which is made on Game's first frame.
+    protected static void EnterGame() => Run("call NetworkManager CustomNetworkManager.ServerChangeScene Game", "frames 1");
+
     protected static GameObject Get(string path) => Program.Find(path)[0];
     protected static T Get<T>(string path) => Get(path).GetComponent<T>();
 
