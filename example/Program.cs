@@ -76,7 +76,7 @@ public static class Program
     }
 
     static Component Component(GameObject go, string typeName) =>
-        go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName) ?? throw new ArgumentException($"No {typeName} on {go.name}");
+        go.GetComponents<Component>().FirstOrDefault(c => Hierarchy(c.GetType()).Any(t => t.Name == typeName)) ?? throw new ArgumentException($"No {typeName} on {go.name}");
 
     static void Call(GameObject go, string target, string arg)
     {
