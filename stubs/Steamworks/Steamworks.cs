@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 
 namespace Steamworks
 {
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultNoConnection = 3 }
+    public enum EResult { k_EResultOK = 1, k_EResultNoConnection = 3 }
     public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic }
 
     public struct CSteamID

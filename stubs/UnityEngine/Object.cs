@@ -56,7 +56,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
         // Listing typeof(RectTransform) gives a UI object, as in Unity.
         public GameObject(string name, params Type[] components)
         {
@@ -109,7 +108,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
@@ -160,8 +158,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Transform parent => parentTransform;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public Vector3 position
         {
             get => parent == null ? localPosition : parent.position + localPosition;
