@@ -149,7 +149,10 @@ public static class Program
         string s => s,
         UnityEngine.Object o => o == null ? "null" : o.name,
         IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
-        IEnumerable items => $"[{string.Join(", ", items.Cast<object>().Take(8).Select(Format))}{(items.Cast<object>().Count() > 8 ? $", ... {items.Cast<object>().Count()} in all" : "")}]",
+        IEnumerable items => FormatItems(items.Cast<object>().ToList()),
         _ => value.ToString(),
     };
+
+    static string FormatItems(List<object> items) =>
+        $"[{string.Join(", ", items.Take(8).Select(Format))}{(items.Count > 8 ? $", ... {items.Count} in all" : "")}]";
 }

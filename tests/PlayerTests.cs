@@ -18,7 +18,8 @@ public class PlayerTests : GameTest
         Host();
         Run("join Ana");
         EnterGame();
-        (me, ana) = (Program.Find("Player(Clone)")[0], Program.Find("Player(Clone)")[1]);
+        var players = Program.Find("Player(Clone)");
+        (me, ana) = (players[0], players[1]);
     }
 
     static Vector3 At(GameObject player, string child) => player.transform.Find(child).position;

@@ -25,11 +25,13 @@ namespace UnityEngine.AI
             float best = maxDistance;
             for (int x = cx - reach; x <= cx + reach; x++)
                 for (int y = cy - reach; y <= cy + reach; y++)
-                    if (cells.TryGetValue((x, y), out Vector3 centre) && Vector2.Distance(centre, sourcePosition) <= best)
-                    {
-                        best = Vector2.Distance(centre, sourcePosition);
-                        hit = new NavMeshHit { position = centre, hit = true };
-                    }
+                {
+                    if (!cells.TryGetValue((x, y), out Vector3 centre)) continue;
+                    float distance = Vector2.Distance(centre, sourcePosition);
+                    if (distance > best) continue;
+                    best = distance;
+                    hit = new NavMeshHit { position = centre, hit = true };
+                }
             return hit.hit;
         }
     }

@@ -91,10 +91,11 @@ namespace UnityEngine
         }
         internal static void Disable(GameObject go)
         {
-            foreach (GameObject g in Tree(go).ToList())
+            List<GameObject> tree = Tree(go).ToList();
+            foreach (GameObject g in tree)
                 foreach (Behaviour b in g.components.OfType<Behaviour>().Where(b => b.awoken && b.enabled).ToList())
                     Send(b, "OnDisable");
-            coroutines.RemoveAll(co => Tree(go).Contains(co.owner.gameObject));
+            coroutines.RemoveAll(co => tree.Contains(co.owner.gameObject));
         }
         internal static void DestroyNow(Object obj)
         {
@@ -102,26 +103,25 @@ namespace UnityEngine
             if (obj is Component c)
             {
                 if (c is Behaviour b && b.awoken && b.isActiveAndEnabled) Send(b, "OnDisable");
-                if (c.awoken) Send(c, "OnDestroy");
-                c.destroyed = true;
+                Destroyed(c);
                 c.gameObject.components.Remove(c);
-                if (c is Collider2D collider) colliders.Remove(collider);
                 return;
             }
             GameObject go = (GameObject)obj;
             if (go.activeInHierarchy) Disable(go);
             foreach (GameObject g in Tree(go).ToList())
             {
-                foreach (Component comp in g.components)
-                {
-                    if (comp.awoken) Send(comp, "OnDestroy");
-                    comp.destroyed = true;
-                    if (comp is Collider2D collider) colliders.Remove(collider);
-                }
+                foreach (Component comp in g.components) Destroyed(comp);
                 g.destroyed = true;
             }
             if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
             roots.Remove(go);
+        }
+        static void Destroyed(Component c)
+        {
+            if (c.awoken) Send(c, "OnDestroy");
+            c.destroyed = true;
+            if (c is Collider2D collider) colliders.Remove(collider);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
