@@ -87,8 +87,7 @@ public static class Scenes
         Slider lifeBar = Child(canvas, "LifeBar", typeof(RectTransform), typeof(Slider)).GetComponent<Slider>();
         lifeBar.maxValue = 100;
         lifeBar.value = 100;
-        // LifeManager finds the panel with GameObject.Find, which sees active objects only.
-        Child(canvas, "DeathPanel", typeof(RectTransform));
+        Child(canvas, "DeathPanel", typeof(RectTransform)).SetActive(false);
     }
 
     static TileBase[] Tiles(string name, int count) => Enumerable.Range(0, count).Select(i => new TileBase { name = name + i }).ToArray();

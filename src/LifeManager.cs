@@ -22,7 +22,7 @@ public class LifeManager : MonoBehaviour
             {
                 slider = GameObject.Find("LifeBar").GetComponent<Slider>();
 
-                deathPanel = GameObject.Find("DeathPanel");
+                deathPanel = GameObject.Find("Canvas").transform.Find("DeathPanel").gameObject;
 
             }
         }

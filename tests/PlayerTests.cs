@@ -119,6 +119,7 @@ public class PlayerTests : GameTest
         Assert.Equal(40, Get<Slider>("LifeBar").value);
         CinemachineVirtualCamera lens = me.GetComponentInChildren<CinemachineVirtualCamera>();
         float fieldOfView = lens.m_Lens.FieldOfView;
+        Assert.False(Get("DeathPanel").activeSelf);
         Run("set Player(Clone) LifeManager.life 0", "frames 50");
         Assert.False(me.transform.Find("Winter").gameObject.activeSelf || me.transform.Find("Arrow").gameObject.activeSelf);
         Assert.False(me.GetComponent<PlayerMovementController>().enabled);
