@@ -42,7 +42,7 @@ public class CameraMirrorController : NetworkBehaviour
 
             // OCCLUSION DE TERRENO (NO AFECTA A LA ALTURA)
 
-            if(usingCamOcc)
+            if(usingCamOcc && puedeExistir)
             { 
             GameObject gridObject = GameObject.Find("Grid");
 

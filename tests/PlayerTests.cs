@@ -102,6 +102,8 @@ public class PlayerTests : GameTest
 
         Tilemap[] maps = Get("Grid").GetComponentsInChildren<Tilemap>(true);
         Run("set Player(Clone) CameraMirrorController.usingCamOcc true");
+        // Ana's holder is off here, so her view must not hide or show the maps.
+        ana.GetComponent<CameraMirrorController>().usingCamOcc = true;
         me.transform.position = new Vector3(-100, -100);
         Run("frames 1");
         Assert.Equal(new[] { false, false, false, false, false, false, true, true, true }, maps.Select(m => m.gameObject.activeSelf));
