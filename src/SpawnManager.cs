@@ -16,9 +16,9 @@ public class SpawnManager : NetworkBehaviour
 
     public void SpawnObjects()
     {
-        // The stored probability is scaled by 0.01 on every call, so a second call spawns a
-        // hundred times less often; with the default 0.5 each occupied cell gets a 0.005 chance.
-        spawnProbability=spawnProbability*0.01f;
+        // Each occupied cell gets a hundredth of the stored probability; with the default 0.5, a
+        // 0.005 chance.
+        float probability=spawnProbability*0.01f;
         if (prefabsToSpawn != null && tilemaps != null)
         {
             
@@ -34,7 +34,7 @@ public class SpawnManager : NetworkBehaviour
 
                         // Empty cells are skipped before drawing, so the random sequence advances
                         // only on cells that hold a tile.
-                        if (tilemap.GetTile(cellPosition) != null && Random.value < spawnProbability)
+                        if (tilemap.GetTile(cellPosition) != null && Random.value < probability)
                         {
                             // An empty prefab list makes Range(0, 0) return 0 and the index throw,
                             // though the null check above passes.

@@ -71,6 +71,9 @@ public class WorldTests : GameTest
         Assert.Equal(new Vector3(200.5f, 200.5f), hit.position);
         foreach (GameObject npc in Program.Find("RhinoBeetle(Clone)").Concat(Program.Find("Frog(Clone)")))
             Assert.Contains(maps.Skip(2), m => m.HasTile(m.WorldToCell(npc.transform.position)));
+        int bugs = Program.Find("RhinoBeetle(Clone)").Count;
+        Run("call SpawnManager SpawnManager.SpawnObjects");
+        Assert.InRange(Program.Find("RhinoBeetle(Clone)").Count - bugs, bugs / 2, bugs * 2);
 
         string first = File.ReadAllText(WorldFile("a"));
         Program.Start();
