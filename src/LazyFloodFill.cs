@@ -88,6 +88,8 @@ public class LazyFloodFill : NetworkBehaviour
         // The grid is read back from disk even right after generating, so a failed write or read
         // leaves an empty string and StringToArray throws.
         mapString = ReadFromFile(filePath);
+        // Seeded again so decoration draws the same whether the grid was generated or loaded.
+        UnityEngine.Random.InitState(seed);
         MapLoad(mapString);
         // The object named SpawnManager must exist in the scene or the loop below throws on null.
         GameObject h = GameObject.Find("SpawnManager");

@@ -74,6 +74,7 @@ public class WorldTests : GameTest
         int bugs = Program.Find("RhinoBeetle(Clone)").Count;
         Run("call SpawnManager SpawnManager.SpawnObjects");
         Assert.InRange(Program.Find("RhinoBeetle(Clone)").Count - bugs, bugs / 2, bugs * 2);
+        string decoration = Decoration();
 
         string first = File.ReadAllText(WorldFile("a"));
         Program.Start();
@@ -81,7 +82,16 @@ public class WorldTests : GameTest
         Host();
         EnterGame();
         Assert.Equal(first, File.ReadAllText(WorldFile("b")));
+
+        Program.Start();
+        Settings("100", "a", "7", "true");
+        Host();
+        EnterGame();
+        Assert.Equal(decoration, Decoration());
     }
+
+    static string Decoration() => string.Join(",", new[] { "Nature", "NatureNotCollider", "NatureNotColliderUp" }.Select(m => Get<Tilemap>("Grid/" + m))
+        .SelectMany(m => Enumerable.Range(0, 400 * 400).Select(c => m.GetTile(new Vector3Int(c / 400, c % 400, 0))?.name)));
 
     [Fact]
     public void AChosenSavedWorldLoadsUnchanged()
