@@ -26,7 +26,7 @@ public class BugDeath : NetworkBehaviour
         }
     }
 
-    [ClientRpc]
+    // Run by each client on its own copy: no RPC, so pure clients check too and nothing is sent.
     private void RpcCheckForPlayerAndDie(Vector3 currentPosition)
     {
         // A player must be within 0.5 units; a frog kills from 2.5 units, five times this radius.
