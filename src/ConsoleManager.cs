@@ -47,6 +47,7 @@ public class ConsoleManager : MonoBehaviour
 
     void OnDestroy()
     {
+        Application.logMessageReceived -= HandleLog;
         if (logStreamWriter != null)
         {
             logStreamWriter.Close();
