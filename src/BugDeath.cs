@@ -22,12 +22,12 @@ public class BugDeath : NetworkBehaviour
     {
         if (isClient)
         {
-            RpcCheckForPlayerAndDie(transform.position);
+            CheckForPlayerAndDie(transform.position);
         }
     }
 
     // Run by each client on its own copy: no RPC, so pure clients check too and nothing is sent.
-    private void RpcCheckForPlayerAndDie(Vector3 currentPosition)
+    private void CheckForPlayerAndDie(Vector3 currentPosition)
     {
         // A player must be within 0.5 units; a frog kills from 2.5 units, five times this radius.
         float checkRadius = 0.5f;
