@@ -4,15 +4,15 @@ using UnityEngine;
 
 public class WorldReaderButton : MonoBehaviour
 {
-    public void SelectWorld(bool wat)
+    public void SelectWorld(bool isSelected)
     {
         //El valor bool es true cuando el boton se activa, pero si apretas otro y deseleccionas este,
-        //wat pasa a ser false
+        //isSelected pasa a ser false
 
-        Debug.Log(wat);
+        Debug.Log(isSelected);
 
 
-        if (wat)
+        if (isSelected)
         {
             GameObject lobbyController = GameObject.Find("LobbyController");
             string carpetaPath = Path.Combine(Application.dataPath, "Worlds");
