@@ -92,20 +92,20 @@ public class LazyFloodFill : NetworkBehaviour
         UnityEngine.Random.InitState(seed);
         MapLoad(mapString);
         // The object named SpawnManager must exist in the scene or the loop below throws on null.
-        GameObject h = GameObject.Find("SpawnManager");
+        GameObject spawnManagerObject = GameObject.Find("SpawnManager");
         // The load flag is cleared so the next session generates unless the settings screen sets
         // it again.
         PlayerPrefs.SetString("Loading","false");
         PlayerPrefs.Save();
         // Navigation is baked after the tiles are painted so the surfaces include them, and before
         // spawning.
-        foreach (NavMeshBaker i in meshBakers)
+        foreach (NavMeshBaker meshBaker in meshBakers)
         {
-            i.BakeNavMeshSurface();
+            meshBaker.BakeNavMeshSurface();
         }
-        foreach (SpawnManager j in h.GetComponents<SpawnManager>())
+        foreach (SpawnManager spawnManager in spawnManagerObject.GetComponents<SpawnManager>())
         {
-            j.SpawnObjects();
+            spawnManager.SpawnObjects();
         }
 
     }
@@ -114,15 +114,15 @@ public class LazyFloodFill : NetworkBehaviour
     /// True only when the folder exists, holds at least one file, and the file for worldName with
     /// the extension is present.
     /// </summary>
-    private bool chequearExistencia(string filepath)
+    private bool chequearExistencia(string carpetaPath)
     {
-        if (Directory.Exists(filepath))
+        if (Directory.Exists(carpetaPath))
         {
-            string[] files = Directory.GetFiles(filepath);
+            string[] files = Directory.GetFiles(carpetaPath);
             Debug.Log("World count = "+files.Length);
             if (files.Length > 0)
             {
-                if (File.Exists(Path.Combine(filepath, worldName+extension)))
+                if (File.Exists(Path.Combine(carpetaPath, worldName+extension)))
                 {
                     return true;
                 }
