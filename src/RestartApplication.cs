@@ -9,7 +9,7 @@ public class RestartApplication : MonoBehaviour
     {
         // Quit does not end the process at once, so the new instance starts first.
         Application.Quit();
-        string processName = Process.GetCurrentProcess().MainModule.FileName;
-        Process.Start(processName);
+        string executablePath = Process.GetCurrentProcess().MainModule.FileName;
+        Process.Start(executablePath);
     }
 }
