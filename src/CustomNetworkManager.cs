@@ -35,10 +35,10 @@ public class CustomNetworkManager : NetworkManager
 
         // GameObject.Find only returns active objects, while Transform.Find also reaches inactive
         // children. This lets the panel start hidden under an active "Canvas".
-        GameObject LoadingCanvas = GameObject.Find("Canvas").transform.Find("LoadPanel").gameObject;
-        LoadingCanvas.SetActive(true);
-        loadingSlider = LoadingCanvas.GetComponentInChildren<Slider>();
-        Animator sliderAnimation = LoadingCanvas.GetComponentInChildren<Animator>();
+        GameObject loadPanel = GameObject.Find("Canvas").transform.Find("LoadPanel").gameObject;
+        loadPanel.SetActive(true);
+        loadingSlider = loadPanel.GetComponentInChildren<Slider>();
+        Animator sliderAnimation = loadPanel.GetComponentInChildren<Animator>();
         sliderAnimation.SetTrigger("load");
         // The bar fills over one second before the server changes scene.
         StartCoroutine(LoadAsync(sceneName, 1f));
