@@ -55,7 +55,7 @@ public class BugNavMesh : NetworkBehaviour
     /// </summary>
     private Vector3 CalculateNewPosition()
     {
-        Vector3 newPosition = new Vector3(0, 0, 0);
+        Vector3 newPosition = Vector3.zero;
 
         timer -= Time.deltaTime;
 
@@ -103,7 +103,7 @@ public class BugNavMesh : NetworkBehaviour
     /// </summary>
     private Vector3 GetRandomPositionOnNavMesh(Vector3 currentPosition)
     {
-        Vector3 randomPosition = new Vector3(0, 0, 0);
+        Vector3 randomPosition = Vector3.zero;
         NavMeshHit hit;
         Vector3 random = new Vector3(Random.Range(-range, range), Random.Range(-range, range), Random.Range(-range, range));
 

@@ -149,7 +149,7 @@ public class FrogNav : NetworkBehaviour
 
     private Vector3 GetRandomPositionOnNavMesh(Vector3 currentPosition)
     {
-        Vector3 randomPosition = new Vector3(0, 0, 0);
+        Vector3 randomPosition = Vector3.zero;
         NavMeshHit hit;
         Vector3 random = new Vector3(Random.Range(-range, range), Random.Range(-range, range), Random.Range(-range, range));
 
