@@ -33,31 +33,31 @@ public static class Program
 
     public static void Command(string line)
     {
-        string[] w = line.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
-        if (w.Length == 0) return;
+        string[] words = line.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return;
         try
         {
-            switch (w[0])
+            switch (words[0])
             {
                 case "frames":
-                    for (int i = 0; i < int.Parse(w[1]) && !Application.QuitRequested; i++)
+                    for (int i = 0; i < int.Parse(words[1]) && !Application.QuitRequested; i++)
                     {
                         Engine.Frame();
                         SteamAPI.RunCallbacks();
                     }
                     break;
-                case "call": Call(Find(w[1]).First(), w[2], w.Length > 3 ? w[3] : null); break;
-                case "set": SetMember(Find(w[1]).First(), w[2], w[3]); break;
-                case "axis": Input.SetAxis(w[1], Number(w[2])); break;
-                case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1])); break;
-                case "mouse": Input.mousePosition = new Vector3(Number(w[1]), Number(w[2])); break;
-                case "focus": Engine.Focus(bool.Parse(w[1])); break;
+                case "call": Call(Find(words[1]).First(), words[2], words.Length > 3 ? words[3] : null); break;
+                case "set": SetMember(Find(words[1]).First(), words[2], words[3]); break;
+                case "axis": Input.SetAxis(words[1], Number(words[2])); break;
+                case "key": Input.PressKey(Enum.Parse<KeyCode>(words[1])); break;
+                case "mouse": Input.mousePosition = new Vector3(Number(words[1]), Number(words[2])); break;
+                case "focus": Engine.Focus(bool.Parse(words[1])); break;
                 case "join":
-                    SteamMatchmaking.AddLobbyMember(new CSteamID(SteamLobby.Instance.CurrentLobbyID), w[1]);
+                    SteamMatchmaking.AddLobbyMember(new CSteamID(SteamLobby.Instance.CurrentLobbyID), words[1]);
                     NetworkManager.singleton.ConnectClient();
                     break;
-                case "show": foreach (GameObject go in Find(w[1])) Console.WriteLine(Show(go)); break;
-                default: Console.WriteLine("Unknown command: " + w[0]); break;
+                case "show": foreach (GameObject go in Find(words[1])) Console.WriteLine(Show(go)); break;
+                default: Console.WriteLine("Unknown command: " + words[0]); break;
             }
         }
         catch (Exception e)
